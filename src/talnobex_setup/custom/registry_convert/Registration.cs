@@ -135,7 +135,7 @@ namespace Talnobex.Iso.Setup.Tools
             {
                 FileSystem.Log("Keine Registry-Einträge für Talnobex Software gefunden.", "LoadRegistry");
             }
-            else if (regsoft.GetSubKeyNames().Contains("Talnobex Iso")) // user has made reg-entries
+            else if (regsoft.GetSubKeyNames().Contains("Talnobex Iso", StringComparer.OrdinalIgnoreCase)) // user has made reg-entries
             {
                 FileSystem.Log("Regkey gefunden: Talnobex Iso", "LoadRegistry");
 
