@@ -1,5 +1,4 @@
 using System.IO;
-using Talnobex.Iso.Setup.Tools;
 
 namespace Talnobex.Iso.Setup.Tools.Tests
 {
