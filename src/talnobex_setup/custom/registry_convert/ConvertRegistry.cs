@@ -13,7 +13,7 @@ namespace Talnobex.Iso.Setup.Tools
         /// Returns zero if everything worked fine.
         /// Returns one if anything bad happened
         /// </returns>
-        public static System.IntPtr Convert()
+        public static IntPtr Convert()
         {
             try
             {
@@ -38,7 +38,7 @@ namespace Talnobex.Iso.Setup.Tools
             try
             {
                 FileSystem.Log(s, caller);
-                return new IntPtr(0);
+                return IntPtr.Zero;
             }
             catch (Exception exx)
             {
